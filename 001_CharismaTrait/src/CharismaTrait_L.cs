@@ -7,7 +7,7 @@ using Verse;
 namespace CharismaTrait
 {
     /// <summary>
-    /// Per-bearer trait state. Each configured hediff is given to the bearer at most once, and the
+    /// Trait state shared by every bearer. Each configured hediff is given to the bearer at most once, and the
     /// pawns that received it are tracked per hediff.
     /// </summary>
     public class CharismaTrait_L : TraitDegreeData
@@ -90,9 +90,7 @@ namespace CharismaTrait
             foreach (var app in hediffApplications)
             {
                 RemoveHediffFromPawn(p, app.hediffDef);
-                // This forgets every pawn tracked for this hediff, but only the bearer has it
-                // removed here.
-                affectedPawns.Remove(app.hediffDef);
+                GetAffectedPawnsSet(app.hediffDef).Remove(p);
             }
         }
 

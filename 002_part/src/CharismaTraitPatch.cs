@@ -39,7 +39,8 @@ public static class CharismaTraitPatch
         CharismaTrait_L data = trait.CurrentData as CharismaTrait_L;
         if (data == null) return;
 
-        // Effects are cleaned up while p still holds the pawn.
+        // The data is shared by every bearer, so point p at the pawn losing the trait first.
+        data.p = ___pawn;
         data.OnPawnDeath();
         data.p = null;
     }

@@ -41,11 +41,16 @@ public class CharismaTraitTests
     [Fact]
     public void RemoveTakesHediffsOff()
     {
-        var pawn = new Pawn();
+        Pawn pawn = new Pawn(), other = new Pawn();
         var set = Gain(pawn);
-        Assert.Equal("A,B", Hediffs(pawn));
+        Gain(other);
         set.RemoveTrait(trait);
         Assert.Equal("", Hediffs(pawn));
+        Assert.Equal("A,B", Hediffs(other));
+
+        other.Dead = true;
+        Gain(new Pawn());
+        Assert.Equal("", Hediffs(other));
     }
 
     [Fact]
