@@ -27,7 +27,7 @@ public static class CharismaTraitPatch
         // Traits whose data isn't CharismaTrait_L are ignored.
         if (data == null) return;
 
-        data.p = ___pawn;
+        data.bearer = ___pawn;
         data.CheckHediffGive(0);
     }
 
@@ -39,9 +39,9 @@ public static class CharismaTraitPatch
         CharismaTrait_L data = trait.CurrentData as CharismaTrait_L;
         if (data == null) return;
 
-        // The data is shared by every bearer, so point p at the pawn losing the trait first.
-        data.p = ___pawn;
+        // The data is shared by every bearer, so point bearer at the pawn losing the trait first.
+        data.bearer = ___pawn;
         data.OnPawnDeath();
-        data.p = null;
+        data.bearer = null;
     }
 }

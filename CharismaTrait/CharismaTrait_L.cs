@@ -16,7 +16,7 @@ namespace CharismaTrait
         private readonly Dictionary<HediffDef, HashSet<Pawn>> affectedPawns = new Dictionary<HediffDef, HashSet<Pawn>>();
         
         // 添加持有特性的pawn引用
-        public Pawn p;
+        public Pawn bearer;
 
         public List<HediffApplication> hediffApplications;
 
@@ -26,7 +26,7 @@ namespace CharismaTrait
             {
                 // An early return also skips the cleanup, so tracked pawns are not pruned while
                 // the bearer is dead or nothing is configured.
-                if (p == null || p.Dead || p.Destroyed || hediffApplications == null || !hediffApplications.Any())
+                if (bearer == null || bearer.Dead || bearer.Destroyed || hediffApplications == null || !hediffApplications.Any())
                 {
                     return;
                 }
@@ -37,9 +37,9 @@ namespace CharismaTrait
                 // 对持有者应用效果
                 foreach (var app in hediffApplications)
                 {
-                    if (app.hediffDef != null && p.health != null && p.health.hediffSet != null)
+                    if (app.hediffDef != null && bearer.health != null && bearer.health.hediffSet != null)
                     {
-                        ApplyToPawn(p, app);
+                        ApplyToPawn(bearer, app);
                     }
                 }
             }
@@ -64,7 +64,7 @@ namespace CharismaTrait
 
         private void CleanupAffectedPawns()
         {
-            if (hediffApplications == null || p == null) return;
+            if (hediffApplications == null || bearer == null) return;
 
             foreach (var app in hediffApplications)
             {
@@ -85,12 +85,12 @@ namespace CharismaTrait
 
         public void OnPawnDeath()
         {
-            if (hediffApplications == null || p == null) return;
+            if (hediffApplications == null || bearer == null) return;
 
             foreach (var app in hediffApplications)
             {
-                RemoveHediffFromPawn(p, app.hediffDef);
-                GetAffectedPawnsSet(app.hediffDef).Remove(p);
+                RemoveHediffFromPawn(bearer, app.hediffDef);
+                GetAffectedPawnsSet(app.hediffDef).Remove(bearer);
             }
         }
 
