@@ -41,7 +41,7 @@ public static class CharismaTraitPatch
 
         // The data is shared by every bearer, so point bearer at the pawn losing the trait first.
         data.bearer = ___pawn;
-        data.OnPawnDeath();
+        data.OnTraitRemoved();
         data.bearer = null;
     }
 }

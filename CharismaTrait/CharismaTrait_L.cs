@@ -83,7 +83,7 @@ namespace CharismaTrait
             }
         }
 
-        public void OnPawnDeath()
+        public void OnTraitRemoved()
         {
             if (hediffApplications == null || bearer == null) return;
 
